@@ -99,6 +99,36 @@ namespace PrireLor
 		}
 
 		/// <summary>
+		/// Prepares the dialog for a caught error; it shows when Show() is called.
+		/// </summary>
+		/// <param name="message">The error message.</param>
+		/// <param name="stackTrace">The stack trace.</param>
+		public ErrorHandler(string message, string stackTrace)
+		{
+			trayiconDelegate = new TrayiconDelegate(TrayIconCreate);
+			InitializeComponent();
+			Tag = new CaughtException(message, stackTrace);
+		}
+
+		/// <summary>
+		/// A caught error, reported with the stack trace of the place where it was caught.
+		/// </summary>
+		private class CaughtException : Exception
+		{
+			private string stackTrace;
+
+			public CaughtException(string message, string stackTrace) : base(message)
+			{
+				this.stackTrace = stackTrace;
+			}
+
+			public override string StackTrace
+			{
+				get { return stackTrace; }
+			}
+		}
+
+		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
 		/// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>

@@ -44,6 +44,8 @@ namespace PrireLor.ImportExport
             // The four slots are question, answer, example question and example answer, in the
             // order AddCard takes them.
             string[] elements = new string[4];
+            // A line that adds no card leaves cardID at -1, so Run attaches no media for it.
+            cardID = -1;
             elements = setFirstForElements();
 
             // A card needs both a question and an answer; a field holding only two quote
@@ -60,8 +62,6 @@ namespace PrireLor.ImportExport
                 {
                     elements[3] = "";
                 }
-                // cardID keeps the last added card; if this line adds nothing, the id from the
-                // previous card stays and media may still be attached to it.
                 cardID = MainForm.Wordbase.AddCard(elements[0], elements[1], elements[2], elements[3], "", "", selchapterID);
             }
         }

@@ -38,6 +38,8 @@ namespace PrireLor.ImportExport
 		private void addCard()
 		{
 			string[] elements = new string[4];
+			// A line that adds no card leaves cardID at -1, so Run attaches no media for it.
+			cardID = -1;
 			// setFirstForElements always returns four strings, so the indexes below never see
 			// null.
 			elements = setFirstForElements();
@@ -51,8 +53,6 @@ namespace PrireLor.ImportExport
 				if (elements[3].CompareTo("\"\"")==0)
 					elements[3] = "";
 
-				// cardID keeps its earlier value when a line is skipped, so Run's cardID check can
-				// still see the previous card's id.
 				cardID = MainForm.Wordbase.AddCard(elements[0], elements[1], elements[2], elements[3], "", "", selchapterID);
 			}
 		}

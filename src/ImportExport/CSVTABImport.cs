@@ -44,6 +44,8 @@ namespace PrireLor.ImportExport
         private void addCard()
         {
             /////4. add cards to database
+            // A line that adds no card leaves cardID at -1, so Run attaches no media for it.
+            cardID = -1;
             String[] e = setFirstForElements();
             // A card is added only when both question and answer are non-empty and not just a pair
             // of quotes.
@@ -188,9 +190,7 @@ namespace PrireLor.ImportExport
                                     try
                                     {
                                         this.addCard();
-                                        // cardID is a field and keeps its value from the last
-                                        // added card. If addCard skipped this line, media are
-                                        // attached to that earlier card.
+                                        // addCard sets cardID to -1 when it skipped this line.
                                         if (cardID >= 0)
                                         {
                                             this.checkAddMedia();
