@@ -44,8 +44,8 @@ namespace PrireLor
 		/// </summary>
 		public int CurrentCard { get { return currentCard; } }
 
-		public CardCollection Cards { get { return new CardCollection(document.DocumentElement); } }
-		public ChapterCollection Chapters { get { return new ChapterCollection(document.DocumentElement); } }
+		public CardCollection Cards { get { return new CardCollection(GetCardEntryList()); } }
+		public ChapterCollection Chapters { get { return new ChapterCollection(document.DocumentElement.SelectNodes("chapter")); } }
 
 		/// <summary>
 		/// The text of the node at the XPath relative to the root element, or "" when there is none.
@@ -111,9 +111,8 @@ namespace PrireLor
 		/// </summary>
 		public class CardCollection
 		{
-			private XmlElement root;
-			internal CardCollection(XmlElement root) { this.root = root; }
-			public XmlNodeList Cards { get { return root.SelectNodes("card"); } }
+			internal CardCollection(XmlNodeList cards) { Cards = cards; }
+			public XmlNodeList Cards { get; private set; }
 		}
 
 		/// <summary>
@@ -121,9 +120,8 @@ namespace PrireLor
 		/// </summary>
 		public class ChapterCollection
 		{
-			private XmlElement root;
-			internal ChapterCollection(XmlElement root) { this.root = root; }
-			public XmlNodeList Chapters { get { return root.SelectNodes("chapter"); } }
+			internal ChapterCollection(XmlNodeList chapters) { Chapters = chapters; }
+			public XmlNodeList Chapters { get; private set; }
 		}
 	}
 }
