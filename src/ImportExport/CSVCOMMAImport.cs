@@ -111,11 +111,12 @@ namespace PrireLor.ImportExport
             string[] elements;
             string strElement;
             bool ende = false;
+            StreamReader sr = null;
          
             try
             {
                 // The reader uses the default encoding detection of StreamReader.
-                StreamReader sr = new StreamReader(filename);
+                sr = new StreamReader(filename);
 
                 // Uses <= so that headerline + 1 lines are skipped, e.g. headerline 0 drops only
                 // the first line.
@@ -201,7 +202,7 @@ namespace PrireLor.ImportExport
                                     }
                                 }
                             }
-                            else if (strElement.Split(new char[] { '\t' }).Length < selfields.Length)
+                            else if (strElement.Split(new char[] { ',' }).Length < selfields.Length)
                             {ende = true;}
                         }
                         else if (strElement.Split(new char[] { '\t' }).Length < selfields.Length)
@@ -214,8 +215,7 @@ namespace PrireLor.ImportExport
                     }
                 }
 
-                // The reader is closed only on the normal path; on the exceptions below it stays
-                // open.
+                // On the exceptions below the reader is closed in the IOException catch.
                 sr.Close();
                 Cursor.Current = Cursors.Default;
                 return true;
@@ -233,6 +233,9 @@ namespace PrireLor.ImportExport
             catch (IOException ex)
             {
                 ErrorHandler exception = new ErrorHandler(ex.Message, ex.StackTrace);
+                if (sr != null)
+                    sr.Close();
+                Cursor.Current = Cursors.Default;
                 return false;
             }
         }

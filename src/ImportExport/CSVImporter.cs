@@ -101,7 +101,7 @@ namespace PrireLor.ImportExport
 			string[] temp;
 			string line = "";
 			bool eof = false;
-			StreamReader FileReader;
+			StreamReader FileReader = null;
 			try
 			{
 				FileReader = new StreamReader(filename);
@@ -212,6 +212,9 @@ namespace PrireLor.ImportExport
 			catch(IOException ex)
 			{
 				ErrorHandler eh = new ErrorHandler(ex.Message, ex.StackTrace);
+				if (FileReader != null)
+					FileReader.Close();
+				Cursor.Current = Cursors.Default;
 				return false;
 			}
 		}

@@ -104,7 +104,7 @@ namespace PrireLor.ImportExport
             String[] part;
             String read;
             bool end = false;
-            StreamReader sr;
+            StreamReader sr = null;
             int i;
 
             try
@@ -223,7 +223,7 @@ namespace PrireLor.ImportExport
                 } //while(end==false)
 
                 // This point is reached only after the loop has ended, so the reader is closed on
-                // normal completion. It is not closed when one of the catches below returns false.
+                // normal completion. An I/O error below closes it in its catch.
                 sr.Close();
                 Cursor.Current = Cursors.Default;
                 return true;
@@ -241,6 +241,9 @@ namespace PrireLor.ImportExport
             catch (IOException e)
             {
                 ErrorHandler eh = new ErrorHandler(e.Message, e.StackTrace);
+                if (sr != null)
+                    sr.Close();
+                Cursor.Current = Cursors.Default;
                 return false;
             }
             #endregion 1.1  Read From Import Textfile

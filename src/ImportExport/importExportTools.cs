@@ -11,7 +11,7 @@ namespace PrireLor.ImportExport
         {
             try
             {
-                // A null line makes StartsWith throw ArgumentNullException, which is caught below
+                // A null line makes StartsWith throw NullReferenceException, which is caught below
                 // and reported as end of file.
                 if (sign == ';')
                 {
@@ -33,7 +33,7 @@ namespace PrireLor.ImportExport
                 }
                 else { return true; }
             }
-            catch (ArgumentNullException) { return true; }
+            catch (NullReferenceException) { return true; }
         }
 
         //---- Sonderbehandlung für Strings die Strings im String enthalten z.B.: ""Beispiel""
@@ -78,7 +78,8 @@ namespace PrireLor.ImportExport
                 }
                 else if ((str[i] == sign))
                 {
-                    if ((squote == 0) || (!anfang && !wort&&!hatzeichen))
+                    // An even quote count closes the field, also one ending in a doubled quote.
+                    if ((squote % 2 == 0) || (!anfang && !wort&&!hatzeichen))
                     {
                         anfang = false; wort = false;hatzeichen=false;
                         try
@@ -163,7 +164,7 @@ namespace PrireLor.ImportExport
             // A string made of one quote alone becomes empty.
             if (str.StartsWith("\""))
             {
-                if (str.EndsWith("\""))
+                if (str.EndsWith("\"") && str.Length > 1)
                 {
                     return str.Substring(1, str.Length -2);
                 }

@@ -37,14 +37,14 @@ namespace PrireLor.Tests
 
 			Assert.True(screen.Import());
 
-			// The lone quote of q3's media cell opens the error dialog; the import goes on.
-			ErrorHandler dialog = Application.OpenForms.OfType<ErrorHandler>().Single();
-			dialog.Close();
+			Assert.Empty(Application.OpenForms.OfType<ErrorHandler>());
 			XmlNodeList cards = dictionary.GetCardEntryList();
 			Assert.Equal(new[] { "q1", "q3", "q4" }, cards.Cast<XmlNode>().Select(card => card["question"].InnerText));
 			Assert.All(cards.Cast<XmlNode>(), card => Assert.Equal("1", card["chapter"].InnerText));
 			Assert.Equal("<card id=\"0\"><chapter>1</chapter><question>q1</question><answer>a1</answer><questionexample>qe1</questionexample>" +
 				"<answerexample>ae1</answerexample><questionaudio>q1.wav</questionaudio><answerimage>p1.png</answerimage></card>", cards[0].OuterXml);
+			// The lone quote of q3's media cell becomes an empty file name.
+			Assert.Equal("", cards[1]["questionaudio"].InnerText);
 			Assert.Null(cards[2]["questionaudio"]);
 			Assert.DoesNotContain("q2", dictionary.Xml);
 		}
@@ -63,6 +63,7 @@ namespace PrireLor.Tests
 			Assert.Equal(new[] { "a", "\"b;c\"", "", "d" }, importExportTools.SplitImportString("a;\"b;c\";;d", ';'));
 			Assert.Equal(new[] { "x", "\"say \"hi\", then\"", "y" }, importExportTools.ValidateStringImport("x,\"say \"\"hi\"\", then\",y", ','));
 			Assert.Equal(new[] { "" }, importExportTools.ValidateStringImport("a|b", '|'));
+			Assert.Equal(new[] { "\"x \"\"2\"\"\"", "b" }, importExportTools.SplitImportString("\"x \"\"2\"\"\";b", ';'));
 		}
 
 		[Fact]
@@ -74,6 +75,7 @@ namespace PrireLor.Tests
 			Assert.False(importExportTools.EndOfFile("a\tb", '\t'));
 			Assert.False(importExportTools.EndOfFile("a;b", ';'));
 			Assert.True(importExportTools.EndOfFile("a|b", '|'));
+			Assert.True(importExportTools.EndOfFile(null, ','));
 		}
 	}
 }
