@@ -458,6 +458,7 @@ namespace PrireLor
                         // Each screen is copied from its own virtual-desktop origin, which can be
                         // negative for secondary monitors, into its own bitmap at 0,0.
                         memoryGraphics.CopyFromScreen(screen.Bounds.X, screen.Bounds.Y, 0, 0, screen.Bounds.Size, CopyPixelOperation.SourceCopy);
+                        memoryGraphics.Dispose();
 
                         EncoderParameters imageEncoderParameters = new EncoderParameters(1);
                         // JPEG quality 15 combined with the grayscale conversion keeps screenshot
@@ -466,7 +467,9 @@ namespace PrireLor
 
                         // Screens are numbered from 1. A failure here ends the loop, but
                         // screenshots already saved are kept.
-                        ConvertToGrayscale(memoryImage).Save(Path.Combine(errorReport.FullName, string.Format("ScreenshotScreen{0}.jpg", screenCounter.ToString())), GetEncoderInfo("image/jpeg"), imageEncoderParameters);
+                        using (Bitmap grayscaleImage = ConvertToGrayscale(memoryImage))
+                            grayscaleImage.Save(Path.Combine(errorReport.FullName, string.Format("ScreenshotScreen{0}.jpg", screenCounter.ToString())), GetEncoderInfo("image/jpeg"), imageEncoderParameters);
+                        memoryImage.Dispose();
                         screenCounter++;
                     }
 				  
@@ -653,10 +656,10 @@ namespace PrireLor
 
 			string mailContents = string.Format(Properties.Resources.ERROR_MAIL_TEXT
 				, AssemblyData.AssemblyVersion
-				, ErrorReportFileText
-				, ErrorMessage.Text
-				, exception
-				, UserDescription.Text);
+				, Uri.EscapeDataString(ErrorReportFileText)
+				, Uri.EscapeDataString(ErrorMessage.Text)
+				, Uri.EscapeDataString(exception)
+				, Uri.EscapeDataString(UserDescription.Text));
 
 			//encode CRLf
 			mailContents = mailContents.Replace(Environment.NewLine, "%0A");
@@ -1137,7 +1140,15 @@ namespace PrireLor
                         // If the resource is missing, the previous icon stays. The first call from
                         // TrayIconCreate is what makes the icon visible.
                         if (puzzleIcon != null)
+                        {
+                            // The icon's data is read at once, so the stream and the icon it
+                            // replaces are released here.
+                            Icon previousIcon = trayicon.Icon;
                             trayicon.Icon = new Icon(puzzleIcon);
+                            puzzleIcon.Dispose();
+                            if (previousIcon != null)
+                                previousIcon.Dispose();
+                        }
 						if (!trayicon.Visible)
 							trayicon.Visible = true;
 					}
