@@ -215,7 +215,8 @@ namespace PrireLor.ImportExport
                     }
                 }
 
-                // On the exceptions below the reader is closed in the IOException catch.
+                // The reader is closed here on the normal path, and in the IOException catch below
+                // on an I/O error.
                 sr.Close();
                 Cursor.Current = Cursors.Default;
                 return true;
