@@ -59,8 +59,7 @@ namespace PrireLor.ImportExport
             bool anfang = false;
             bool wort = false;
             bool hatzeichen=false;
-            // walter is the start index of the current field.
-            int walter = 0;
+            int fieldStart = 0;
 
             // An empty string skips the loop and yields one empty field.
             int laenge = str.Length - 1;
@@ -84,14 +83,14 @@ namespace PrireLor.ImportExport
                         anfang = false; wort = false;hatzeichen=false;
                         try
                         {
-                            word_ar.Add(str.Substring(walter, i - walter));
+                            word_ar.Add(str.Substring(fieldStart, i - fieldStart));
                         }
                         catch (ArgumentOutOfRangeException ex)
                         {
                             ErrorHandler exception = new ErrorHandler(ex.Message, ex.StackTrace);
                             exception.Show();
                         }
-                        walter = i + 1;
+                        fieldStart = i + 1;
                         // The quote count is reset at every field boundary, so quote state never
                         // carries into the next field.
                         squote = 0;
@@ -108,7 +107,7 @@ namespace PrireLor.ImportExport
             {
                 // The text after the last separator is always added, so n separators give n + 1
                 // fields, e.g. "a,b," gives "a", "b" and "".
-                word_ar.Add(str.Substring(walter));
+                word_ar.Add(str.Substring(fieldStart));
             }
             catch (ArgumentOutOfRangeException ex)
             {
