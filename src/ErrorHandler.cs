@@ -652,7 +652,7 @@ namespace PrireLor
 			//limit exception message length to 1350 chars which is the maximum mailto can retrieve in mozilla and thunderbird
 			string exception = ErrorMessage.Tag as string;
 			if (exception.Length > 1350)
-				exception = (ErrorMessage.Tag as string).Substring(0, 1350);
+				exception = exception.Substring(0, 1350);
 
 			string mailContents = string.Format(Properties.Resources.ERROR_MAIL_TEXT
 				, AssemblyData.AssemblyVersion
@@ -840,8 +840,7 @@ namespace PrireLor
 							if (!CancelAllThreads)
 							{
 								//read errorfile into mem
-								byte[] bErrorReport = new byte[errorReportFile.Length];
-								bErrorReport = File.ReadAllBytes(errorReportFile.FullName);
+								byte[] bErrorReport = File.ReadAllBytes(errorReportFile.FullName);
 
 								//prepare webservice
 								transferService = new ErrorReportService();

@@ -41,12 +41,11 @@ namespace PrireLor.ImportExport
         //------------------ add Card
         private void addCard()
         {
-            // The four slots are question, answer, example question and example answer, in the
-            // order AddCard takes them.
-            string[] elements = new string[4];
             // A line that adds no card leaves cardID at -1, so Run attaches no media for it.
             cardID = -1;
-            elements = setFirstForElements();
+            // The four slots are question, answer, example question and example answer, in the
+            // order AddCard takes them.
+            string[] elements = setFirstForElements();
 
             // A card needs both a question and an answer; a field holding only two quote
             // characters counts as empty here.
@@ -108,7 +107,6 @@ namespace PrireLor.ImportExport
         public bool Run()
         {
             Cursor.Current = Cursors.WaitCursor;
-            string[] elements;
             string strElement;
             bool ende = false;
             StreamReader sr = null;
@@ -175,9 +173,6 @@ namespace PrireLor.ImportExport
                             // decides which lines are used.
                             if (strElement.Split(new char[] { ',' }).Length >= selfields.Length)
                             {
-                                elements = strElement.Split(new char[] { ',' });
-                                splitedelements = new string[elements.Length];
-
                                 splitedelements = importExportTools.ValidateStringImport(strElement, ',');
                                 // Lines with fewer quote-aware fields than selected columns are
                                 // skipped without a message.

@@ -37,12 +37,11 @@ namespace PrireLor.ImportExport
 		/// </summary>
 		private void addCard()
 		{
-			string[] elements = new string[4];
 			// A line that adds no card leaves cardID at -1, so Run attaches no media for it.
 			cardID = -1;
 			// setFirstForElements always returns four strings, so the indexes below never see
 			// null.
-			elements = setFirstForElements();
+			string[] elements = setFirstForElements();
 			
 			if (elements[0].Length != 0 && elements[1].Length != 0 &&
 				elements[0].CompareTo("\"\"")!=0 && elements[1].CompareTo("\"\"")!=0)
@@ -98,7 +97,6 @@ namespace PrireLor.ImportExport
 		{
 			Cursor.Current = Cursors.WaitCursor;
 
-			string[] temp;
 			string line = "";
 			bool eof = false;
 			StreamReader FileReader = null;
@@ -158,10 +156,6 @@ namespace PrireLor.ImportExport
 						{
 							if(line.Split(';').Length >= selfields.Length)//if there are less couln't be due to a "forgotten" question or answer
 							{
-								temp = line.Split(';');
-								splitedelements = new string[temp.Length];
-
-							
 								// The line is split again by ValidateStringImport, so its field
 								// count can differ from the plain split and is checked once more.
 								splitedelements = importExportTools.ValidateStringImport(line, ';');

@@ -101,7 +101,6 @@ namespace PrireLor.ImportExport
         {
             #region 1.1 Read From Textfile, 2.1 Split Elements, 4.1 Call adding method.
             Cursor.Current = Cursors.WaitCursor;
-            String[] part;
             String read;
             bool end = false;
             StreamReader sr = null;
@@ -177,10 +176,6 @@ namespace PrireLor.ImportExport
                             // import, not just this line; every later line is ignored.
                             if (read.Split('\t').Length >= selfields.Length)//2008.09.04 added to action when number of elements is correct
                             {
-                                part = read.Split('\t');
-                                this.splitedelements = new String[part.Length];
-                                // The fields come from ValidateStringImport, not from part, so the
-                                // array allocated on the line before is always replaced.
                                 this.splitedelements = importExportTools.ValidateStringImport(read, '\t');
 
                                 //if splittedelements contains to less elements then the selected fields
