@@ -4,7 +4,7 @@ using System.IO;
 using System.Collections;
 
 /* =================================================
- *  class ImportCSVTab
+ *  class CSVTABImport
  * 
  *  file structure:
  *      \t separated values
@@ -43,7 +43,6 @@ namespace PrireLor.ImportExport
         ///<summary>adds the card with <c>setFirstForElements()</c> to the DB</summary>
         private void addCard()
         {
-            /////4. add cards to database
             // A line that adds no card leaves cardID at -1, so Run attaches no media for it.
             cardID = -1;
             String[] e = setFirstForElements();
@@ -99,7 +98,7 @@ namespace PrireLor.ImportExport
         ///<returns>false if file was not found</returns>
         public bool Run()
         {
-            #region 1.1 Read From Textfile, 2.1 Split Elements, 4.1 Call adding method.
+            #region Read From Textfile, Split Elements, Call adding method
             Cursor.Current = Cursors.WaitCursor;
             String read;
             bool end = false;
@@ -181,7 +180,7 @@ namespace PrireLor.ImportExport
                                 //if splittedelements contains to less elements then the selected fields
                                 if (this.splitedelements.Length >= selfields.Length)
                                 {
-                                    #region 4. add elements to database in method-call
+                                    #region add elements to database in method-call
                                     try
                                     {
                                         this.addCard();
@@ -241,7 +240,7 @@ namespace PrireLor.ImportExport
                 Cursor.Current = Cursors.Default;
                 return false;
             }
-            #endregion 1.1  Read From Import Textfile
+            #endregion Read From Textfile, Split Elements, Call adding method
         }//importcsv
 
         #region new versions
@@ -316,7 +315,7 @@ namespace PrireLor.ImportExport
             }
         }
         #endregion new versions
-    }//class ImportCSVTAB
+    }//class CSVTABImport
 
 
 }//namespace
