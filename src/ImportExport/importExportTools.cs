@@ -123,10 +123,8 @@ namespace PrireLor.ImportExport
         }
 
         //---- ersetzt ""Beispiel"" durch "Beispiel" 
-        private static string[] ValidateSynonyme(String[] strr)
+        private static string[] ValidateSynonyme(String[] str)
         {
-            String[] str = strr;
-
             for (int i = 0; i < str.Length; i++)
             {
                 // The longest run is replaced first, e.g. """"x"""" becomes "x" and not ""x"".
@@ -189,8 +187,7 @@ namespace PrireLor.ImportExport
         {
             // Commas inside texts would break the fields, so Tools.Comma converts them before
             // writing.
-            string val = Tools.Comma(str);
-            return val;
+            return Tools.Comma(str);
         }
     }
 }
