@@ -197,7 +197,7 @@ namespace PrireLor.ImportExport
                                     }
                                 }
                             }
-                            else if (strElement.Split(new char[] { ',' }).Length < selfields.Length)
+                            else
                             {ende = true;}
                         }
                         else if (strElement.Split(new char[] { '\t' }).Length < selfields.Length)
